@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using Xunit;
 using DynamicCrud.Tests.Fixtures;
 using ServicesDAO.Models;
@@ -66,6 +67,16 @@ public class FilterAndErrorTests : IClassFixture<DbContextFixture>
         var missingName = await repo.Create(new());
         Assert.False(missingName.Success);
         Assert.False(string.IsNullOrEmpty(missingName.Error));
+
+        // Las escrituras fallidas no quedan pendientes en el contexto para la siguiente.
+        var created = await repo.Create(new() { ["regionName"] = "test-error-paths" });
+        Assert.True(created.Success, created.Error);
+        Assert.False((await repo.Update(created.Id!, new() { ["regionName"] = "x", ["noSuchField"] = "x" })).Success);
+        var next = await repo.Create(new() { ["regionName"] = "test-error-paths-2" });
+        Assert.Equal("test-error-paths", (await repo.GetById(created.Id!, null))!.RegionName);
+        using (var other = _fixture.CreateContext()) await new BaseRepository<Region>(other).Delete(next.Id!);
+        await Assert.ThrowsAsync<DbUpdateConcurrencyException>(() => repo.Delete(next.Id!));
+        Assert.True((await repo.Delete(created.Id!)).Success);
 
         var update = await repo.Update(-1, new() { ["regionName"] = "x" });
         Assert.False(update.Success);

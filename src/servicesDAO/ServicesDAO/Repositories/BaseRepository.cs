@@ -25,9 +25,9 @@ public class BaseRepository<T> where T : class
     /// <summary>Crea un registro con los campos dados y devuelve su clave.</summary>
     public async Task<(bool Success, string Message, object? Id, string? Error)> Create(Dictionary<string, object?> data)
     {
+        var entity = Activator.CreateInstance<T>();
         try
         {
-            var entity = Activator.CreateInstance<T>();
             Apply(entity, data);
             _context.Add(entity);
             await _context.SaveChangesAsync();
@@ -35,6 +35,7 @@ public class BaseRepository<T> where T : class
         }
         catch (Exception ex) when (IsDataError(ex))
         {
+            _context.Entry(entity).State = EntityState.Detached;
             return (false, "No se pudo crear el registro", null, ex.InnerException?.Message ?? ex.Message);
         }
     }
@@ -56,6 +57,7 @@ public class BaseRepository<T> where T : class
         }
         catch (Exception ex) when (IsDataError(ex))
         {
+            _context.Entry(entity).State = EntityState.Detached;
             return (false, "No se pudo actualizar el registro", ex.InnerException?.Message ?? ex.Message);
         }
     }
@@ -66,7 +68,15 @@ public class BaseRepository<T> where T : class
         var entity = await Find(id);
         if (entity is null) return (false, "Registro no encontrado");
         _context.Remove(entity);
-        await _context.SaveChangesAsync();
+        try
+        {
+            await _context.SaveChangesAsync();
+        }
+        catch
+        {
+            _context.Entry(entity).State = EntityState.Detached;
+            throw;
+        }
         return (true, "Registro eliminado");
     }
 
